@@ -809,11 +809,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
                     if (itemType == CommaExpressItemComputeType.NOT)//非的方式，结果没有单独明确存在的
                     {
-                        valueList.RemoveAll(o => !tempVal.Contains(o));
+                        valueList.RemoveAll(o => !conditionArray.Contains(o));
                     }
                     else//其他情况按与计算
                     {
-                        valueList.RemoveAll(o => tempVal.Contains(o));
+                        valueList.RemoveAll(o => conditionArray.Contains(o));
                     }
 
                     return valueList.Count == 0;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Jalnovik.EDS.ExcelAddIn.FunctionLibrary;
-using Velririx.EDS.ExcelAddIn.LanguagePackage.LanguageInterface;
 using Newtonsoft.Json;
-using Jalnovik.EDS.ExcelAddIn.Business.Language;
 using Jalnovik.EDS.ExcelAddIn.Core.Exception;
 
 namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase

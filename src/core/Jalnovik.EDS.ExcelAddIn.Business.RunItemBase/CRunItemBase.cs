@@ -730,6 +730,14 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
         [System.ComponentModel.Description("未找到对应的虚拟件")]
         SOVIRTUALPARTNOFOUND = 5800,
+
+        QtyIsError = 6200,
+        WTLError = 6300,
+        WeightError = 6400,
+        NoMatch = 5100,
+        MatchSizeError = 5200,
+        PNError = 5400,
+        NoDrawingNumber = 5600,
     }
 
     /// <summary>

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using Jalnovik.EDS.ExcelAddIn.FunctionLibrary;
-using Jalnovik.EDS.ExcelAddIn.Core.Utility;
 using Jalnovik.EDS.ExcelAddIn.Core.Exception;
 using System.Data;
 using System.Collections;
 using Jalnovik.EDS.ExcelAddIn.Core;
 using System.Reflection;
 using Velririx.EDS.ExcelAddIn.LanguagePackage;
-using Jalnovik.EDS.ExcelAddIn.Core.EpdLib;
 using System.Xml.Serialization;
-using Jalnovik.EDS.ExcelAddIn.Core.Serializing.Serializer;
 
 namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
     public abstract partial class CRunItemBase : SystemFunctionLibrary {

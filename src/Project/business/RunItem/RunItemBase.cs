@@ -140,7 +140,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         /// <param name="panelInfoList"></param>
         /// <param name="col_orderId">面板区域中面板ID的名字</param>
         /// <returns></returns>
-        public static List<KeyValuePair<Rectangle, DynamicModel>> ConvertToRectangles(EpdList layoutList, EpdList panelInfoList, Point startPoint, string col_orderId, string col_width, string col_height)
+        public List<KeyValuePair<Rectangle, DynamicModel>> ConvertToRectangles(EpdList layoutList, EpdList panelInfoList, Point startPoint, string col_orderId, string col_width, string col_height)
         {
             List<string> keys = layoutList.SelectMany(o => o.Keys).Distinct().ToList();
             List<EpdList> panelLayoutList = new List<EpdList>();

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Reflection;
 using Jalnovik.EDS.ExcelAddIn.Core.Const;
 using Velririx.EDS.ExcelAddIn.LanguagePackage;
-using Jalnovik.EDS.ExcelAddIn.Core.Data;
 
 namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 {

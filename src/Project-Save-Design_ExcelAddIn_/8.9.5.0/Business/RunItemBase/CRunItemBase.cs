@@ -2,12 +2,8 @@ using System;
 using System.Linq;
 using Jalnovik.EDS.ExcelAddIn.FunctionLibrary;
 using Jalnovik.EDS.ExcelAddIn.Core.Utils;
-using Outertech.ExpressionParser;
 using Jalnovik.EDS.ExcelAddIn.Core;
 using System.Xml.Serialization;
-using Jalnovik.EDS.ExcelAddIn.Core.Nl.Business;
-using Outertech.ExpressionParser.Typed;
-using LanguagePackage;
 
 namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 {

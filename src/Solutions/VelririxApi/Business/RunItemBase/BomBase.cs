@@ -19,6 +19,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             ItemBase = itemBase;
             OutputParaList = new SerializableDictionary<string, string>();
             Items = new SerializableDictionary<string, string>();
+            TableParamListContainer = new SerializableDictionary<string, SerializableDictionary<string, string>>();
             InputParamList = new SerializableDictionary<string, string>();
             InternalParamList = new SerializableDictionary<string, string>();
             SystemParamList = new SerializableDictionary<string, string>();

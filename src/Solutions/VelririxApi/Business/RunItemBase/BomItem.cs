@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Jalnovik.EDS.ExcelAddIn.Core.Interface;
 using Jalnovik.EDS.ExcelAddIn.FunctionLibrary;
 using System.Linq;
 
@@ -15,6 +14,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         {
             IsStandard = true;
             Items = new SerializableDictionary<string, string>();
+            TableParamListContainer = new SerializableDictionary<string, SerializableDictionary<string, string>>();
             ParamList = new SerializableDictionary<string, string>();
             TempParams = new SerializableDictionary<string, object>();
             _bom = bom;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Velririx.EDS.ExcelAddIn.LanguagePackage;
 using Jalnovik.EDS.ExcelAddIn.Core.Const;
-using Jalnovik.EDS.ExcelAddIn.Core.Utility;
 using Jalnovik.EDS.ExcelAddIn.FunctionLibrary;
 
 namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase

@@ -49,7 +49,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
         public bool IsBool()
         {
-            return MemberDataType == (int) PropDataType.Bool;
+            return MemberDataType == (int) PropDataType.Boolean;
         }
 
         public string DbColName { get; set; }
@@ -165,8 +165,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             {
                 if (destType == typeof(decimal?) || destType == typeof(decimal))
                     result = Convert.ToDecimal(val);
-
-                if (destType == typeof (double?) || destType == typeof (double))
+                else if (destType == typeof (double?) || destType == typeof (double))
                     result = Convert.ToDouble(val);
                 else if (destType == typeof (int) || destType == typeof (int?))
                     result = Convert.ToInt32(val);
