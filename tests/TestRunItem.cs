@@ -7,7 +7,7 @@ namespace RunItemBase.Tests
     /// <summary>
     /// A run item as generated model code writes it, with one property of each kind that the tables match.
     /// </summary>
-    public class TestRunItem : ODSRunItem
+    public class TestRunItem : ODSRunItem, ILimited
     {
         public string Finish { get; set; }
         public double? Width { get; set; }
@@ -17,7 +17,7 @@ namespace RunItemBase.Tests
         public double?[] Sizes { get; set; }
         public bool?[] Flags { get; set; }
 
-        public bool Limit;
+        public bool Limit { get; set; }
         public string SelectedPart;
 
         public bool? IsWidthInRange(double? width)
