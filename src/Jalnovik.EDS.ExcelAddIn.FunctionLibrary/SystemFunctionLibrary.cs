@@ -41,8 +41,7 @@ namespace Jalnovik.EDS.ExcelAddIn.FunctionLibrary
         public double? _Value_To_Number(string value)
         {
             double result;
-            if (IsEmptyOrNA(value)
-                || !double.TryParse(value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+            if (value == null || !double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
             {
                 return null;
             }
@@ -51,11 +50,11 @@ namespace Jalnovik.EDS.ExcelAddIn.FunctionLibrary
 
         public bool? _Value_To_Bool(string value)
         {
-            if (IsEmptyOrNA(value))
+            if (value == null)
             {
                 return null;
             }
-            if (value.Trim().IsYES())
+            if (value.IsYES())
             {
                 return true;
             }
@@ -204,8 +203,8 @@ namespace Jalnovik.EDS.ExcelAddIn.FunctionLibrary
             {
                 return _Value_To_Number((string)value);
             }
-            if (value is double || value is float || value is decimal || value is int || value is long
-                || value is short || value is byte || value is uint || value is ulong || value is ushort || value is sbyte)
+            TypeCode code = Type.GetTypeCode(value.GetType());
+            if (code >= TypeCode.SByte && code <= TypeCode.Decimal)
             {
                 return Convert.ToDouble(value, CultureInfo.InvariantCulture);
             }
