@@ -42,12 +42,13 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
     public class ExpressionParse
     {
         private const string NumberPattern = @"[+-]?(\d+(\.\d*)?|\.\d+)([eE][+-]?\d+)?";
-        private const string ReferencePattern = @"@\w+";
-        private const string RangePattern = @"[\(\[](" + NumberPattern + "|" + ReferencePattern + @"|\$),(" + NumberPattern + "|" + ReferencePattern + @"|\$)[\)\]]";
+        private const string OperandPattern = "(" + NumberPattern + @"|@\w+)";
+        private const string BoundPattern = "(" + OperandPattern + @"|\$)";
+        private const string RangePattern = @"[\(\[]" + BoundPattern + "," + BoundPattern + @"[\)\]]";
 
-        private static readonly Regex NumberRegex = new Regex("^(" + NumberPattern + "|" + ReferencePattern + ")$");
+        private static readonly Regex NumberRegex = new Regex("^" + OperandPattern + "$");
         private static readonly Regex RangeRegex = new Regex("^" + RangePattern + "$");
-        private static readonly Regex StepRegex = new Regex("^" + RangePattern + "/(" + NumberPattern + "|" + ReferencePattern + ")$");
+        private static readonly Regex StepRegex = new Regex("^" + RangePattern + "/" + OperandPattern + "$");
 
         private static readonly KeyValuePair<string, CommaExpressItemComputeType>[] Markers =
         {
