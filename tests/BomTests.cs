@@ -120,12 +120,15 @@ namespace RunItemBase.Tests
             temp.Items["k"] = "v";
             temp.SetStandard(false, "key", 7);
             runItem.TempBom.AddBomItem(temp);
+            runItem.Bom.ChildSuff = "-G";
 
             runItem.CopyBatch(2);
 
             Assert.Empty(runItem.TempBom.Bom);
             Assert.Equal(new[] { "B,0", "B,1" }, runItem.Bom.Bom.Select(o => o.BatchParaName));
             Assert.All(runItem.Bom.Bom, o => Assert.Equal("T-1", o.PartNumber));
+            Assert.All(runItem.Bom.Bom, o => Assert.Equal("-G", o.Material));
+            Assert.Null(temp.Material);
             Assert.NotSame(temp.Items, runItem.Bom.Bom[0].Items);
             Assert.Equal("v", runItem.Bom.Bom[1].Items["k"]);
             Assert.NotSame(temp.UnstandardReasons, runItem.Bom.Bom[0].UnstandardReasons);

@@ -47,11 +47,11 @@ namespace RunItemBase.Tests
         public void QueryTableDoWhile3DGivesOneResultForEachElementOfAnArrayProperty()
         {
             var item = Item();
-            item.Sizes = new double?[] { 100, 1600, null };
+            item.Sizes = new double?[] { 100, 1600, null, -5 };
             item.SetTable("T", new[] { "Sizes", "PN" },
-                new[] { "(0,1000]", "S" }, new[] { "(1000,$)", "L" }, new[] { "NA", "NA" });
+                new[] { "(0,1000]", "S" }, new[] { "(1000,$)", "L" }, new[] { "NA", "NA" }, new[] { "ELSE", "X" });
 
-            Assert.Equal(new[] { "S", "L", null }, item.QueryTableDoWhile3D("T", "PN"));
+            Assert.Equal(new[] { "S", "L", null, "X" }, item.QueryTableDoWhile3D("T", "PN"));
             item.Sizes = new double?[0];
             Assert.Null(item.QueryTableDoWhile3D("T", "PN"));
         }

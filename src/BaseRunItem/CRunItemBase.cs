@@ -279,6 +279,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
             foreach (var varDic2 in varList)
             {
+                int elementStart = result.Count;
                 foreach (var l in dict)
                 {
                     if (l.Any(p => p.Key == rNo))
@@ -311,7 +312,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                         {
                             if (elseConditonMatch.HasValue && elseConditonMatch.Value)
                             {
-                                if (result.Count == 0)
+                                if (result.Count == elementStart)
                                 {
                                     result.Add(l.First(o => o.Key == rNo).Value);
                                     break;

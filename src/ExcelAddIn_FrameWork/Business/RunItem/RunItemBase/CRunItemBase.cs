@@ -224,7 +224,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                     cloneBomItem.BatchParaName = cloneBomItem.BatchParaName + "," + i.ToString();
                     if (!string.IsNullOrEmpty(Bom.ChildSuff))
                     {
-                        item.Material = Bom.ChildSuff;
+                        cloneBomItem.Material = Bom.ChildSuff;
                     }
                     Bom.Bom.Add(cloneBomItem);
                     cloneBomItem.SetBom(Bom);
