@@ -39,7 +39,12 @@ namespace RunItemBase.Tests
             Assert.Equal("C", item.ListFindSingleValueIndex(list, "Width,Finish", "200,PAINT", "Code"));
             Assert.Null(item.ListFindSingleValueIndex(list, "Width,Finish", "200,PAINT", "Missing"));
             Assert.False(item.ListRebuildIndex(list, "Missing"));
-            Assert.Null(item.ListGetTable("None"));
+            Assert.Null(item.ListGetTable("None", "Finish"));
+
+            list.Load(list.Where(o => (string)o["Code"] != "A").ToList());
+            Assert.Equal(new[] { "C" }, item.ListFindIndex(list, new[] { "Finish" }, new[] { "PAINT" }).Select(o => o["Code"]));
+            Assert.Equal(1, item.ListDeleteColumns(list, new[] { "Width" }));
+            Assert.Null(item.ListFindSingleValueIndex(list, "Width,Finish", "200,PAINT", "Code"));
         }
 
         [Fact]
@@ -93,7 +98,7 @@ namespace RunItemBase.Tests
             Assert.Equal(2, list.GetColumns().Count);
             Assert.Equal("a", wider[0]["Code"]);
 
-            Assert.Equal(2, item.ListDeleteRows(list, new double?[] { 1, 7, 9 }));
+            Assert.Equal(2, item.ListDeleteRows(list, new double?[] { 1, 7, 9, 1 }));
             Assert.Equal(1, item.ListDeleteRow(list, 1));
             Assert.Equal(new[] { "7", "D", "A", "B" }, item.ListGetColArray(list, "Code"));
             Assert.Equal(1, item.ListDeleteColumns(list, new[] { "Width", "Missing" }));

@@ -47,7 +47,7 @@ namespace RunItemBase.Tests
             BomBase source = FilledBom(12.5, "RED", "10");
             BomBase target = FilledBom(1, "GREEN", "0");
 
-            new DbPropertyInfo { IsCorrespondMember = true, BomMemberName = "Weight", MemberDataType = (int)DbDataType.Output }.MergeBomBaseValue(target, source);
+            new DbPropertyInfo { IsCorrespondMember = true, BomMemberName = "WEIGHT", MemberDataType = (int)DbDataType.Output }.MergeBomBaseValue(target, source);
             new DbPropertyInfo { BomMemberName = "Holes", MemberDataType = (int)DbDataType.Constant }.MergeBomBaseValue(target, source);
             new DbPropertyInfo { BomMemberName = "Color", MemberDataType = (int)PropDataType.Boolean }.MergeBomBaseValue(target, source);
 

@@ -116,6 +116,12 @@ namespace RunItemBase.Tests
             Assert.True(Matches(item, "Width", "ELSE"));
             item.Width = 5000;
             Assert.False(Matches(item, "Width", "ELSE"));
+            Assert.True(Matches(item, "Flags", "ELSE"));
+            item.Flags = new bool?[] { true, false };
+            Assert.False(Matches(item, "Flags", "ELSE"));
+            item.SetTable("T", new[] { "Width", "PN" }, new[] { "ELSE", "hit" });
+            Assert.Equal("hit", item.QueryTable("T", "PN", "V:1200>Width"));
+            Assert.Null(item.QueryTable("T", "PN", "V:5000>Width"));
         }
 
         [Fact]

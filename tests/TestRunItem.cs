@@ -25,6 +25,11 @@ namespace RunItemBase.Tests
             return width >= 0 && width <= 3000;
         }
 
+        public bool? IsFlagsInRange(bool? flag)
+        {
+            return flag == true;
+        }
+
         public override void SetInputParameter(Dictionary<string, string> input)
         {
             InputParamDic = input;

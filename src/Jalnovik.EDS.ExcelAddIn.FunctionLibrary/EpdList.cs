@@ -88,6 +88,10 @@ namespace Jalnovik.EDS.ExcelAddIn.FunctionLibrary
         {
             Clear();
             AddRange(rows);
+            foreach (string indexColumns in _indexes.Keys.ToList())
+            {
+                RebuildIndex(indexColumns);
+            }
         }
 
         public void AddColumns(string[] columns)
@@ -119,6 +123,10 @@ namespace Jalnovik.EDS.ExcelAddIn.FunctionLibrary
             foreach (string column in columns.Distinct().Where(o => existing.Contains(o)))
             {
                 _columns.Remove(column);
+                foreach (string indexColumns in _indexes.Keys.Where(o => o.Split(',').Contains(column)).ToList())
+                {
+                    _indexes.Remove(indexColumns);
+                }
                 foreach (DynamicModel row in this.Where(o => o != null))
                 {
                     row.Remove(column);

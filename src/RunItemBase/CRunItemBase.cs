@@ -55,7 +55,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                         {
                             object theVal = item;
 
-                            if (item != null && item.GetType() != paramType)
+                            if (item != null && item.GetType() != paramType && item.GetType() != Nullable.GetUnderlyingType(paramType))
                             {
                                 // 数据转换
                                 if (item is String)
@@ -80,7 +80,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                     }
                     else
                     {
-                        if (value != null && value.GetType() != paramType && value.GetType().IsValueType && typeof(Nullable<>).MakeGenericType(value.GetType()) != paramType)
+                        if (value != null && value.GetType() != paramType && value.GetType() != Nullable.GetUnderlyingType(paramType))
                         {
                             // 数据转换
                             if (value is String)

@@ -136,7 +136,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 							int type=_Value_To_Int(pannel[col_type]);
 							int height=_Value_To_Int(pannel[col_height]);
 							object airSectNo=pannel[col_airId];
-                            KeyValuePair<Rectangle, DynamicModel> rectangle = rects.FirstOrDefault(p => p.Value != null && p.Value.ContainsKey("ORDER_ID") && p.Value["ORDER_ID"] == pannel["ORDER_ID"]);
+                            KeyValuePair<Rectangle, DynamicModel> rectangle = rects.FirstOrDefault(p => p.Value != null && p.Value.ContainsKey(col_orderId) && p.Value[col_orderId] == pannel[col_orderId]);
 							Rectangle rect = rectangle.Key;
 							int top = rect.Top;
 							
@@ -155,13 +155,13 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 							sub=null;
 						}
 					}
-                    subCols = subCols.Where(o => o!=null && (o.Count > 1 || (o.Count == 1 && _Value_To_Int(o[0]["WIDTH"])>standardWidth))).ToList();
+                    subCols = subCols.Where(o => o!=null && (o.Count > 1 || (o.Count == 1 && _Value_To_Int(o[0][col_width])>standardWidth))).ToList();
 					foreach(EpdList subCol in subCols){
 						int height = _Value_To_Int(subCol[0][col_height]);
                         int orderId = _Value_To_Int(subCol[0][col_orderId]);
                         //重新合并，根据重编号后的标准尺寸
                         int widthTotal = subCol.Sum(o => _Value_To_Int(o[col_width]));
-						if(widthTotal>standardWidth ||(widthTotal<standardWidth && subCol.Count>1)){
+						if(widthTotal>standardWidth ||(widthTotal<=standardWidth && subCol.Count>1)){
 							int widthNum = widthTotal%standardWidth==0?(widthTotal/standardWidth):(widthTotal+(standardWidth - (widthTotal%standardWidth)))/standardWidth;
 							if(widthNum!=subCol.Count){		
 								//先删除cols中对应位置
@@ -341,7 +341,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 rects = rects.OrderBy(o => o.Key.Top).ThenBy(o => o.Key.Left).ToList();
                 this.FillCategory(rects, list_option, col_type);
                 FillFrameInfo(rects, list_option);
-                List<DynamicModel> props = lxProp.OrderBy(o => o["ORDER_ID"]).ToList();
+                List<DynamicModel> props = lxProp.OrderBy(o => o[col_orderId]).ToList();
                 lxProp.Clear();
                 foreach(DynamicModel prop in props)
                 {

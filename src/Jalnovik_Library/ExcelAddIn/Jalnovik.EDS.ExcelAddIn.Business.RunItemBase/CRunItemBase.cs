@@ -269,7 +269,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
                     try {
                         result = func.Invoke(val, i + 1, col);
                     }
-                    catch(Exception) {
+                    catch(Exception ex) {
+                        base.TriggerRuntimeErrorEvent(new FunctionErrorEventArgs(ex.ToString()));
                     }
 
                     results.Add(result);
@@ -296,7 +297,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
             if(listPara == null) { return 0; }
             if(rows == null || rows.Length == 0) { return 0; }
 
-            var newRows = rows.OrderByDescending((o) => { return o; }).ToList();
+            var newRows = rows.Distinct().OrderByDescending((o) => { return o; }).ToList();
 
             int resultNum = 0;
             foreach(var row in newRows) {
@@ -329,7 +330,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
                     try {
                         result = func.Invoke(val, i + 1, col);
                     }
-                    catch(Exception) {
+                    catch(Exception ex) {
+                        base.TriggerRuntimeErrorEvent(new FunctionErrorEventArgs(ex.ToString()));
                     }
 
                     results.Add(result);

@@ -92,7 +92,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
                 string low = (dec_high != 0 ? ((char)(dec_high - 1 + 65)).ToString() ?? "" : "0");
                 string high = (dec_low != 0 ? ((char)(dec_low - 1 + 65)).ToString() ?? "" : "0");
-                var val = low + high + (_Value_To_Int(panelInfo["TYPE"]) == 6 ? "F" : "");
+                var val = low + high + (_Value_To_Int(panelInfo[col_type]) == 6 ? "F" : "");
                 panelInfo[key] = val;
                 panelInfo.Remove("LR");
                 panelInfo.Remove("TB");
@@ -184,7 +184,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                     }
                     if (currentPoint.X == startPoint.X && currentPoint.Y == startPoint.Y)
                     {
-                        int bottom = rectRow.Select(o => o.Key).Max(o => o.Bottom);
+                        int bottom = rectRow.Any() ? rectRow.Select(o => o.Key).Max(o => o.Bottom) : 0;
                         foreach (var item in rectRow.Select(o => o.Key).Where(o => o.Left == currentPoint.X).OrderBy(o => o.Left).ToList())
                         {
                             if (item.Left == currentPoint.X)

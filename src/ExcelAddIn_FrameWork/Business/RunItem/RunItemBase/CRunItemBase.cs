@@ -575,7 +575,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         public EpdList ListGetTable(string tNo, string indexCols)
         {
             EpdList epdList = ListGetTable(tNo);
-            if (string.IsNullOrEmpty(indexCols))
+            if (epdList == null || string.IsNullOrEmpty(indexCols))
             {
                 return epdList;
             }

@@ -14,7 +14,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         //整理老代码中材料后缀子件计算方法
         public virtual string SelectCurSubPartSuffix(string curParentSuffix, string parentMatSuffix, string childMatSuffix)
         {
-            if (string.IsNullOrWhiteSpace(curParentSuffix) || string.IsNullOrWhiteSpace(parentMatSuffix))
+            if (string.IsNullOrWhiteSpace(curParentSuffix) || string.IsNullOrWhiteSpace(parentMatSuffix) || childMatSuffix == null)
                 return string.Empty;
             var allParentSuffix = parentMatSuffix.Split(',').Select(p => p.Trim()).ToList();
             var allChildSuffix = childMatSuffix.Split(',').Select(p => p.Trim()).ToList();
@@ -44,7 +44,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         {
             if(string.IsNullOrWhiteSpace(matSuffixItem) || string.IsNullOrWhiteSpace(matSuffixs))
                 return true;
-            return matSuffixs.Split(new [] { ',' }, StringSplitOptions.RemoveEmptyEntries).Contains(matSuffixItem);
+            return matSuffixs.Split(new [] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).Contains(matSuffixItem);
         }
 
         public override RunItemType GetItemType()

@@ -126,7 +126,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 case DbDataType.Constant:
                     if (IsCorrespondMember)
                     {
-                        var info = typeof (BomBase).GetProperty(BomMemberName);
+                        var info = typeof (BomBase).GetProperty(BomMemberName, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
                         var val = info.GetValue(dataSource, System.Reflection.BindingFlags.GetProperty, null, null, null);
                         info.SetValue(dataTarget, val, null);
                     }

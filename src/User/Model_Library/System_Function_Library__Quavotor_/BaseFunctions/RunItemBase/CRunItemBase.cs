@@ -105,7 +105,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         public object ListFindSingleValueIndex(EpdList epdList, string colStr, string valueStr, string column)
         {
             var cols = string.IsNullOrEmpty(colStr) ? new string[] { } : colStr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            var values = string.IsNullOrEmpty(valueStr) ? new string[] { } : valueStr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var values = string.IsNullOrEmpty(valueStr) ? new string[] { } : valueStr.Split(new char[] { ',' });
             return this.ListFindSingleValueIndex(epdList, cols, values, column);
         }
 
@@ -234,7 +234,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             {
                 var milisec = w.ElapsedMilliseconds;
                 w.Stop();
-                _findTotalMilliSecs += milisec;
+                _findSinleValueTotalMilliSecs += milisec;
             }
             return null;
         }
