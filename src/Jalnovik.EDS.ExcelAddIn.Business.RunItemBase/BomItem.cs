@@ -143,7 +143,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             if (this.Qty == -9999)
             {
                 this.Qty = 0;
-                SetStandard(false, "qt = _", 5500);
+                SetStandard(false, "qt = _", (int)BomTableComputeResult.QT_IS__);
                 return false;
             }
             if (PN == "_")

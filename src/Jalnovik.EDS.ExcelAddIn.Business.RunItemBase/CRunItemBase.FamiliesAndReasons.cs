@@ -67,7 +67,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             bool canRun = CheckLimitation();
             if (canRun)
             {
-                Bom.SetStandard(false, -100);//不满足设计限制条件
+                Bom.SetStandard(false, UNSTANDARD_CHECKLIMITATION);//不满足设计限制条件
                 if (!IgnoreLimitCheck)
                 {
                     this.SetParaValueShow();
@@ -222,7 +222,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             bool canRun = CheckLimitation();
             if (canRun)
             {
-                Bom.SetStandard(false, -100);//不满足设计限制条件
+                Bom.SetStandard(false, UNSTANDARD_CHECKLIMITATION);//不满足设计限制条件
                 if (!IgnoreLimitCheck)
                 {
                     this.SetParaValueShow();
@@ -419,7 +419,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             {
                 tmpSb.Append(String.Format("{0} = {1};", item.Key, item.Value));
             }
-            SetReasonArgs(-200, tmpSb.ToString());
+            SetReasonArgs(CRunItemBase.UNSTANDARD_INPUTPARAM, tmpSb.ToString());
         }
 
         public void SetReasonArgs(int reason, string arg)

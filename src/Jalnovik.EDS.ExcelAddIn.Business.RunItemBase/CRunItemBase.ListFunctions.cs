@@ -19,7 +19,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
             if(epdList == null || func == null) { return epdListRev; }
 
             Stopwatch stopwatch = null;
-            if(epdList.Count > USING_NOT_BE_ASSIGNMENTED_VAR) {
+            if(epdList.Count > TimedFindRowThreshold) {
                 _findTotalCounts++;
                 stopwatch = new Stopwatch();
                 stopwatch.Start();

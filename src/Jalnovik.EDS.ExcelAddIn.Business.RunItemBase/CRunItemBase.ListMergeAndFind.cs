@@ -126,7 +126,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             }
 
             Stopwatch w = null;
-            if (epdList.Count > USING_NOT_BE_ASSIGNMENTED_VAR)
+            if (epdList.Count > TimedFindRowThreshold)
             {
                 _findSinleValueTotalCounts++;
                 w = new Stopwatch();
@@ -195,7 +195,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             }
 
             Stopwatch w = null;
-            if (listPara.Count > USING_NOT_BE_ASSIGNMENTED_VAR)
+            if (listPara.Count > TimedFindRowThreshold)
             {
                 _findSinleValueTotalCounts ++;
                 w = new Stopwatch();

@@ -514,6 +514,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             return null;
         }
 
+        /// <summary>
+        /// 超过此行数的列表查询计入耗时统计
+        /// </summary>
+        private const int TimedFindRowThreshold = 5000;
+
         private static long _findTotalMilliSecs = 0;
         private static int _findTotalCounts = 0;
 

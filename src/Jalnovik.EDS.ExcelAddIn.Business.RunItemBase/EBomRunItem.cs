@@ -76,7 +76,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 
             if (CheckLimitation())
             {
-                Bom.SetStandard(false, -100);
+                Bom.SetStandard(false, UNSTANDARD_CHECKLIMITATION);
                 if (!IgnoreLimitCheck)
                 {
                     SetParaValueShow();
