@@ -90,9 +90,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 int dec_high = _Value_To_Int(panelInfo[key]) / 10;
                 int dec_low = _Value_To_Int(panelInfo[key]) % 10;
 
-                string low = (dec_high != 0 ? ((char)(dec_high - 1 + 65)).ToString() ?? "" : "0");
-                string high = (dec_low != 0 ? ((char)(dec_low - 1 + 65)).ToString() ?? "" : "0");
-                var val = low + high + (_Value_To_Int(panelInfo[col_type]) == 6 ? "F" : "");
+                string high = (dec_high != 0 ? ((char)(dec_high - 1 + 'A')).ToString() : "0");
+                string low = (dec_low != 0 ? ((char)(dec_low - 1 + 'A')).ToString() : "0");
+                var val = high + low + (_Value_To_Int(panelInfo[col_type]) == 6 ? "F" : "");
                 panelInfo[key] = val;
                 panelInfo.Remove("LR");
                 panelInfo.Remove("TB");

@@ -13,21 +13,21 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         {
             public CommaExpressItemComputeType itemType;
             public ExpressionParse parser;
-            public CRunItemBase _this;
+            public CRunItemBase runItem;
         }
         private sealed class ItemValueReader
         {
             public int position;
-            public ParseContext _mthis;
+            public ParseContext context;
             internal string ReadItemValue(string o)
             {
-                if (position == 0 && _mthis.itemType == CommaExpressItemComputeType.MustInto)
+                if (position == 0 && context.itemType == CommaExpressItemComputeType.MustInto)
                 {
-                    o = _mthis.parser.ParseItemType(o, ref _mthis.itemType);
+                    o = context.parser.ParseItemType(o, ref context.itemType);
                 }
                 object objVal = null;
                 position++;
-                if (_mthis._this.GetItemValue(o, out objVal) && objVal != null)
+                if (context.runItem.GetItemValue(o, out objVal) && objVal != null)
                 {
                     return objVal + "";
                 }
@@ -62,24 +62,24 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
         private sealed class FirstItemValueReader
         {
             public int position;
-            public ParseContext _mthis;
+            public ParseContext context;
             internal string ReadItemValue(string o)
             {
                 object objVal = null;
                 CommaExpressItemComputeType tInto = default(CommaExpressItemComputeType);
-                if (position == 0 && _mthis.itemType == CommaExpressItemComputeType.MustInto)
+                if (position == 0 && context.itemType == CommaExpressItemComputeType.MustInto)
                 {
-                    o = _mthis.parser.ParseItemType(o, ref tInto);
+                    o = context.parser.ParseItemType(o, ref tInto);
                 }
                 position++;
-                if (_mthis._this.GetItemValue(o, out objVal) && objVal != null)
+                if (context.runItem.GetItemValue(o, out objVal) && objVal != null)
                 {
                     return objVal + "";
                 }
                 return null;
             }
         }
-        private sealed partial class NumberMatcher
+        private sealed class NumberMatcher
         {
             public double tempD;
             internal bool EqualsValue(double? o)
