@@ -34,9 +34,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             try
             {
 				List<EpdList> col=new List<EpdList>();
-				EpdList lxList=list_layout;
-				EpdList lxProp=list_prop;
-				if(lxList == null || lxList.Empty() || lxProp == null || lxProp.Empty())
+				if(list_layout == null || list_layout.Empty() || list_prop == null || list_prop.Empty())
 					return null;
 				
 				//option键
@@ -98,10 +96,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                         }
 					}
 				}
-                List<KeyValuePair<Rectangle, DynamicModel>> rects = this.ConvertToRectangles(lxList, lxProp, new Point(0,0), col_orderId, col_width, col_height);
+                List<KeyValuePair<Rectangle, DynamicModel>> rects = this.ConvertToRectangles(list_layout, list_prop, new Point(0,0), col_orderId, col_width, col_height);
 				//整列，空则用NULL占位
-				for(int i=0;i<lxList.Count;i++){
-                    DynamicModel temp = lxList[i];
+				for(int i=0;i<list_layout.Count;i++){
+                    DynamicModel temp = list_layout[i];
                     List<string> distinctKeys = temp.Select<KeyValuePair<string, object>, string>(o => o.Key).Distinct().ToList();
 					EpdList tempCol=new EpdList();
 					col.Add(tempCol);
@@ -109,7 +107,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 						string distinctKey = distinctKeys[j];
 						if(temp.ContainsKey(distinctKey) && temp[distinctKey] != null && string.Concat(temp[distinctKey])!="NA" ){
 							int pannelId=_Value_To_Int(temp[distinctKey]);
-                            DynamicModel pannel = lxProp.Single(o => _Value_To_Int(o[col_orderId]) == pannelId);
+                            DynamicModel pannel = list_prop.Single(o => _Value_To_Int(o[col_orderId]) == pannelId);
 							pannel["RowId"]=i;
 							pannel["ColumnId"]=j;
 							tempCol.Add(pannel);
@@ -246,7 +244,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 					}
 				}
 				int rows=col.Max(o=>o.Count);
-				lxProp.Clear();
+				list_prop.Clear();
 				//添加引用
 				for(int i=0;i<rows;i++){
 					foreach(EpdList subCol in col){
@@ -254,14 +252,14 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                             DynamicModel com = subCol[i];
 							if(com!=null){
 								com[col_orderId]=cols1;
-								lxProp.Add(com);
+								list_prop.Add(com);
 								cols1++;
 							}
                         }
 					}
 				}
 				//覆盖字幅表
-				lxList.Clear();
+				list_layout.Clear();
 				foreach(EpdList comCol in col)
 				{
                     DynamicModel newRow = new DynamicModel();
@@ -273,10 +271,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 							newRow[col_col+(i+1)]=null;
 						}
 					}
-					lxList.Add(newRow);
+					list_layout.Add(newRow);
 				}
 				//补小leg的数量
-                rects = this.ConvertToRectangles(lxList, lxProp, new Point(0, 0), col_orderId, col_width, col_height);
+                rects = this.ConvertToRectangles(list_layout, list_prop, new Point(0, 0), col_orderId, col_width, col_height);
                 for (int indx1=1;indx1<col.Count;indx1++)
 				{
                     EpdList subCol = col[indx1];
@@ -305,7 +303,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
 						}
 					}
                 }
-                lxList.Clear();
+                list_layout.Clear();
                 //补位
                 int cols2 = col.Max(o => o.Count);
                 int cols3 = 1;
@@ -313,11 +311,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 {
                     for (int colIndx = 0; colIndx < col.Count; colIndx++)
                     {
-                        if (lxList.Count <= colIndx)
+                        if (list_layout.Count <= colIndx)
                         {
-                            lxList.Add(new DynamicModel());
+                            list_layout.Add(new DynamicModel());
                         }
-                        DynamicModel comList = lxList[colIndx];
+                        DynamicModel comList = list_layout[colIndx];
                         EpdList subCol = col[colIndx];
                         if (subCol.Count > indx)
                         {
@@ -337,15 +335,15 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                         }
                     }
                 }
-                rects = this.ConvertToRectangles(lxList, lxProp, new Point(0, 0), col_orderId, col_width, col_height);
+                rects = this.ConvertToRectangles(list_layout, list_prop, new Point(0, 0), col_orderId, col_width, col_height);
                 rects = rects.OrderBy(o => o.Key.Top).ThenBy(o => o.Key.Left).ToList();
                 this.FillCategory(rects, list_option, col_type);
                 FillFrameInfo(rects, list_option);
-                List<DynamicModel> props = lxProp.OrderBy(o => o[col_orderId]).ToList();
-                lxProp.Clear();
+                List<DynamicModel> props = list_prop.OrderBy(o => o[col_orderId]).ToList();
+                list_prop.Clear();
                 foreach(DynamicModel prop in props)
                 {
-                    lxProp.Add(prop);
+                    list_prop.Add(prop);
                 }
                 return null;
             }

@@ -518,7 +518,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 {
                     tmpResult = String.Format(CRunItemBase.GetUnStandardDescription(value.Value), argList.ToArray());
                 }
-                var keyValue = new KeyValuePair<string, string>(name == null ? "" : name.Value.ToString(), tmpResult);
+                var keyValue = new KeyValuePair<string, string>(name == null ? "" : name.Value, tmpResult);
                 KeyValues.Add(keyValue);
             }
             return KeyValues;

@@ -82,7 +82,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase {
             if(epdList == null) { return 0; }
             if(epdList.Count == 0) { return 0; }
 
-            if(String.IsNullOrEmpty(column)) { throw new EpdBusinessException(string.Format("Column name is null!", column)); }
+            if(String.IsNullOrEmpty(column)) { throw new EpdBusinessException("Column name is null!"); }
             if(!epdList.GetColumns().Contains(column)) { return -1; }
 
             int r = 0;

@@ -79,14 +79,14 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                 if (row.Count > 1)
                 {
                     var firstModel = row[0];
-                    var newRow = new DynamicModel(firstModel.ToDictionary() as IDictionary<string, object>);
+                    var newRow = new DynamicModel(firstModel.ToDictionary());
                     newRow[column_d] = row.Sum(o => (double)this.ConvertValue(typeof(double), o[column_s]));
                     result.Add(newRow);
                 }
                 else if (row.Count == 1)
                 {
                     var firstModel = row[0];
-                    var newRow = new DynamicModel(firstModel.ToDictionary() as IDictionary<string, object>);
+                    var newRow = new DynamicModel(firstModel.ToDictionary());
                     result.Add(newRow);
                 }
             }

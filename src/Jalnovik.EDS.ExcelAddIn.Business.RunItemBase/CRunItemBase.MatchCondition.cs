@@ -13,7 +13,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
     /// 带条件分支处理的公式运行基类
     /// </summary>
     public abstract partial class CRunItemBase
-        : Jalnovik.EDS.ExcelAddIn.FunctionLibrary.SystemFunctionLibrary
+        : SystemFunctionLibrary
     {
         /// <summary>
         /// 匹配判断条件
@@ -214,7 +214,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                     conditionList = valueVal.ToList();//传参数
                 }
 
-                bool r = itemType == CommaExpressItemComputeType.AND2 ? true : false;
+                bool r = itemType == CommaExpressItemComputeType.AND2;
 
                 for (int index = 0; index < conditionParts1.Count; index++)
                 {

@@ -78,9 +78,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
             this.TempBom = new BomBase(this);
             InputParamDic = new Dictionary<string, string>();
             CADCommandsList = new List<CADCommands>();
-            FIRSTUNIT = new bool?[(int)CurArrayLength];
-            FirstUnitF = new bool?[(int)CurArrayLength];
-            FirstUnitR = new bool?[(int)CurArrayLength];
+            FIRSTUNIT = new bool?[CurArrayLength];
+            FirstUnitF = new bool?[CurArrayLength];
+            FirstUnitR = new bool?[CurArrayLength];
             Initialize();
             FillDrawingItemMethods();
         }
