@@ -184,7 +184,6 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.RunItemBase
                     }
                     if (currentPoint.X == startPoint.X && currentPoint.Y == startPoint.Y)
                     {
-                        int bottom = rectRow.Any() ? rectRow.Select(o => o.Key).Max(o => o.Bottom) : 0;
                         foreach (var item in rectRow.Select(o => o.Key).Where(o => o.Left == currentPoint.X).OrderBy(o => o.Left).ToList())
                         {
                             if (item.Left == currentPoint.X)
